@@ -1,0 +1,915 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
+using System.Runtime.InteropServices;
+using System.Security;
+
+internal partial class Module1 {
+    [DllImport("KERNEL32.dll", EntryPoint = "DecodePointer")]
+    [SuppressUnmanagedCodeSecurity]
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    [SecurityCritical]
+    public static extern unsafe void* DecodePointer(void* Ptr);
+
+    [DllImport("KERNEL32.dll", EntryPoint = "EncodePointer")]
+    [SuppressUnmanagedCodeSecurity]
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    [SecurityCritical]
+    public static extern unsafe void* EncodePointer(void* Ptr);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static extern unsafe bool ios_base_good(std.ios_base* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int ios_base_rdstate(std.ios_base* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe long ios_base_width(std.ios_base* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe long ios_base_width(std.ios_base* p0, long p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void ios_base_Addstd(std.at* p0, int p1, [MarshalAs(UnmanagedType.U1)] bool p2);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe std.ar* ios_base__Addstd(std.at* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe std.au* ios_base_getloc(std.au* p0, int p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe sbyte ios_base_narrow(std.at* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe std.au* ios_base__Getloc(std.at* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void ios_base__Tidy(std.au* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe std.au* ios_base__Init(std.au* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int stringbuf_underflow(std.ar* p0, sbyte p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe long stringbuf_xsgetn(std.ar* p0, sbyte* p1, long p2);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe sbyte at_widen(std.at* p0, sbyte p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe std.au* locale_ctype(std.au* p0, sbyte p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void* @new(uint p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern int __CxxQueryExceptionSize();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int __CxxDetectRethrow(void* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int CloseHandle(void* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int ReleaseMutex(void* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void* CreateMutexA(_SECURITY_ATTRIBUTES* p0, int p1, sbyte* p2);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void __CxxUnregisterExceptionObject(void* p0, int p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void delete(void* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void delete_array(void* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int __CxxRegisterExceptionObject(void* p0, void* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe uint WaitForSingleObject(void* p0, uint p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static extern bool uncaught_exception();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void throw_length_error(sbyte* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe std.exception* std_exception_constructor(std.exception* p0, std.exception* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe std.exception* std_exception_constructor(std.exception* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void std_exception_std_exception_destructor(std.exception* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern void invalid_parameter_noinfo();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void container_Orphan_all(std._Container_base0* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int ioctlsocket(uint p0, int p1, uint* p2);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int recvfrom(uint p0, sbyte* p1, int p2, int p3, sockaddr* p4, int* p5);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe uint WaitForMultipleObjects(uint p0, void** p1, int p2, uint p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern uint ntohl(uint p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern uint htonl(uint p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern ushort htons(ushort p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int WSAEventSelect(uint p0, void* p1, int p2);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern ushort ntohs(ushort p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int setsockopt(uint p0, int p1, int p2, sbyte* p3, int p4);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int bind(uint p0, sockaddr* p1, int p2);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void* CreateEventA(_SECURITY_ATTRIBUTES* p0, int p1, int p2, sbyte* p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern uint socket(int p0, int p1, int p2);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern uint timeGetTime();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern int closesocket(uint p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void* allocate_memory(uint p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe std.exception* std_exception_constructor(std.exception* p0, sbyte** p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern uint GetTickCount();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int WSAStartup(ushort p0, WSAData* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern int WSACleanup();
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void* _getFiberPtrId();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern void _amsg_exit(int p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern void __security_init_cookie();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern void Sleep(uint p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern void _cexit();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern void terminate();
+
+    internal static unsafe void delete(void* A_0, void* A_1) {
+    }
+
+    internal static unsafe void std_runtime_error_destructor(std.runtime_error* a) {
+        std_exception_std_exception_destructor((std.exception*)a);
+    }
+
+    internal static unsafe sbyte* osc_Exception_what(osc.Exception* a) {
+        sbyte* raw_7 = (sbyte*)(*(int*)((nint)a + 12));
+        return raw_7;
+    }
+
+    internal static unsafe sbyte* osc_ReceivedMessage_AddressPattern(osc.ReceivedMessage* a) {
+        return (sbyte*)(*(int*)a);
+    }
+
+    internal static unsafe void TuioTime_destructor(TUIO.TuioTime* a) {
+    }
+
+    internal static unsafe void TuioPoint_destructor(TUIO.TuioPoint* a) {
+    }
+
+    internal static unsafe float TuioPoint_getX(TUIO.TuioPoint* a) {
+        float raw_9 = *(float*)a;
+        return raw_9;
+    }
+    internal static unsafe float TuioPoint_getY(TUIO.TuioPoint* a) {
+        float raw_10 = *(float*)((nint)a + 4);
+        return raw_10;
+    }
+    /// <summary>
+    /// Straight-line distance from this point to (xp, yp). For a point at (0.3, 0.4) with xp = yp =
+    /// 0 the result is 0.5. Each difference and the sum of squares is rounded to float before the
+    /// square root.
+    /// </summary>
+    internal static unsafe float TuioPoint_getDistance(TUIO.TuioPoint* a, float xp, float yp) {
+        float dx = (float)((double)TuioPoint_getX(a) - (double)xp);
+        float dy = (float)((double)TuioPoint_getY(a) - (double)yp);
+        return (float)System.Math.Sqrt((double)(float)((double)dx * dx + (double)dy * dy));
+    }
+
+    internal static unsafe int TuioContainer_getSessionID(TUIO.TuioContainer* a) {
+        int raw_14 = *(int*)((nint)a + 28);
+        return raw_14;
+    }
+
+    internal static unsafe float TuioContainer_getXSpeed(TUIO.TuioContainer* a) {
+        float raw_18 = *(float*)((nint)a + 32);
+        return raw_18;
+    }
+    internal static unsafe float TuioContainer_getYSpeed(TUIO.TuioContainer* a) {
+        float raw_19 = *(float*)((nint)a + 36);
+        return raw_19;
+    }
+
+    internal static unsafe float TuioContainer_getMotionSpeed(TUIO.TuioContainer* a) {
+        float raw_30 = *(float*)((nint)a + 40);
+        return raw_30;
+    }
+    internal static unsafe float TuioContainer_getMotionAccel(TUIO.TuioContainer* a) {
+        float raw_31 = *(float*)((nint)a + 44);
+        return raw_31;
+    }
+
+    internal static unsafe int TuioContainer_getTuioState(TUIO.TuioContainer* a) {
+        int raw_41 = *(int*)((nint)a + 56);
+        return raw_41;
+    }
+
+    /// <summary>
+    /// Only states 1 and 2 count as moving; every other state value returns false.
+    /// </summary>
+    internal static unsafe bool TuioContainer_isMoving(TUIO.TuioContainer* a) {
+        switch (TuioContainer_getTuioState(a)) {
+        case 1:
+        case 2:
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Reads the same state field at offset 56 as TuioContainer_getTuioState, but also treats state
+    /// 5 as moving. An object can therefore count as moving in a state where a plain container does
+    /// not.
+    /// </summary>
+    internal static unsafe bool TuioObject_isMoving(TUIO.TuioObject* a) {
+        switch (*(int*)((nint)a + 56)) {
+        case 1:
+        case 2:
+        case 5:
+            return true;
+        }
+        return false;
+    }
+
+    internal static unsafe int TuioCursor_getCursorID(TUIO.TuioCursor* a) {
+        int raw_42 = *(int*)((nint)a + 60);
+        return raw_42;
+    }
+
+    /// <summary>
+    /// Thread entry point. It runs the receive multiplexer found 8 bytes into the object referenced
+    /// by the field at offset 4 of obj. It returns only after Run returns, and the exit code is
+    /// always 0.
+    /// </summary>
+    internal static unsafe uint UdpReceiver_ClientThreadFunc(void* obj) {
+        SocketReceiveMultiplexer_Run((SocketReceiveMultiplexer*)(*(int*)((nint)obj + 4) + 8));
+        return 0;
+    }
+
+    /// <summary>
+    /// Locking happens only when the byte at offset 109 is nonzero; otherwise lock and unlock both
+    /// do nothing. That byte must not change between a lock and its matching unlock, or a mutex
+    /// would be released without being held, or held forever.
+    /// </summary>
+    internal static unsafe void TuioClient_lockCursorList(TUIO.TuioClient* a) {
+        if (*(byte*)((nint)a + 109) != 0) {
+            // uint.MaxValue is the Win32 INFINITE timeout, so the caller blocks until the
+            // cursor-list mutex at offset 100 is free.
+            WaitForSingleObject((void*)(*(int*)((nint)a + 100)), uint.MaxValue);
+        }
+    }
+    internal static unsafe void TuioClient_unlockCursorList(TUIO.TuioClient* a) {
+        if (*(byte*)((nint)a + 109) != 0) {
+            ReleaseMutex((void*)(*(int*)((nint)a + 100)));
+        }
+    }
+    /// <summary>
+    /// This uses a separate mutex, the one at offset 104, so the message queue and the cursor list
+    /// are locked independently.
+    /// </summary>
+    internal static unsafe void TuioClient_lockMsgQueue(TUIO.TuioClient* a) {
+        if (*(byte*)((nint)a + 109) != 0) {
+            WaitForSingleObject((void*)(*(int*)((nint)a + 104)), uint.MaxValue);
+        }
+    }
+    internal static unsafe void TuioClient_unlockMsgQueue(TUIO.TuioClient* a) {
+        if (*(byte*)((nint)a + 109) != 0) {
+            ReleaseMutex((void*)(*(int*)((nint)a + 104)));
+        }
+    }
+
+    /// <summary>
+    /// An iterator holds only a node pointer, so making one copies that single word.
+    /// </summary>
+    internal static unsafe std.ad* list_iterator_make(std.av* a, std.ad* b) {
+        *(int*)b = *(int*)a;
+        return b;
+    }
+
+    internal static unsafe std.an* list_iterator_make(std.aq* a, std.an* b) {
+        *(int*)b = *(int*)a;
+        return b;
+    }
+
+    internal static unsafe bool list_TuioListener___std_allocator_TuioListener___utils_DLL_iterator_u___eq__(std.aa* a, std.aa* _Right) {
+        bool ugen;
+        if (*(int*)a == *(int*)_Right) {
+            ugen = true;
+        } else {
+            ugen = false;
+        }
+        return ugen;
+    }
+
+    /// <summary>
+    /// The element value sits 8 bytes into a list node.
+    /// </summary>
+    internal static unsafe TUIO.TuioListener** list_TuioListener___std_allocator_TuioListener___utils_DLL_iterator_ount___Ptr(std.ad* a) {
+        return (TUIO.TuioListener**)(*(int*)a + 8);
+    }
+    /// <summary>
+    /// Inequality is the negation of node-pointer equality.
+    /// </summary>
+    internal static unsafe bool list_TuioCursor___std_allocator_TuioCursor___utils_DLL_iterator_u___ne__(std.ah* a, std.ah* _Right) {
+        bool ugen;
+        if (*(int*)a == *(int*)_Right) {
+            ugen = true;
+        } else {
+            ugen = false;
+        }
+        bool ugen_0;
+        if (ugen == false) {
+            ugen_0 = true;
+        } else {
+            ugen_0 = false;
+        }
+        return ugen_0;
+    }
+
+    internal static unsafe std.an* TuioServer___std_vector_TuioCursor___std_allocator_TuioCursor___constructor(std.an* a) {
+        *(int*)a = 0;
+        return a;
+    }
+
+    internal static unsafe TUIO.TuioCursor** list_TuioCursor___std_allocator_TuioCursor___utils_DLL_iterator_ount___Ptr(std.an* a) {
+        return (TUIO.TuioCursor**)(*(int*)a + 8);
+    }
+    internal static unsafe bool list_TuioObject___std_allocator_TuioObject___utils_DLL_iterator_u___eq__(std.ab* a, std.ab* _Right) {
+        bool ugen;
+        if (*(int*)a == *(int*)_Right) {
+            ugen = true;
+        } else {
+            ugen = false;
+        }
+        return ugen;
+    }
+    internal static unsafe bool list_TuioObject___std_allocator_TuioObject___utils_DLL_iterator_u___ne__(std.ab* a, std.ab* _Right) {
+        bool ugen;
+        if (*(int*)a == *(int*)_Right) {
+            ugen = true;
+        } else {
+            ugen = false;
+        }
+        bool ugen_0;
+        if (ugen == false) {
+            ugen_0 = true;
+        } else {
+            ugen_0 = false;
+        }
+        return ugen_0;
+    }
+
+    internal static unsafe void list_TuioListener___std_allocator_TuioListener___utils_DLL_iterator_u___dtor(std.ay* a) {
+        delete((void*)(*(int*)a));
+    }
+    internal static unsafe void list_TuioPoint___std_allocator_TuioPoint___utils_DLL_iterator_u___dtor(std.az* a) {
+        delete((void*)(*(int*)a));
+    }
+    internal static unsafe void list_TuioCursor___std_allocator_TuioCursor___utils_DLL_iterator_u___dtor(std.ba* a) {
+        delete((void*)(*(int*)a));
+    }
+    internal static unsafe void list_TuioObject___std_allocator_TuioObject___utils_DLL_iterator_u___dtor(std.bb* a) {
+        delete((void*)(*(int*)a));
+    }
+    internal static unsafe void list_TuioPoint___std_allocator_TuioPoint___utils_DLL_iterator_u___dtor(std.bc* a) {
+        delete((void*)(*(int*)a));
+    }
+
+    internal static unsafe std.bi* list_iterator_make(std.ap* a, std.bi* b) {
+        *(int*)b = *(int*)a;
+        return b;
+    }
+
+    internal static unsafe std.am* list_iterator_make(std.ax* a, std.am* b) {
+        *(int*)b = *(int*)a;
+        return b;
+    }
+
+    /// <summary>
+    /// The head and size are zeroed before the sentinel node is allocated. The head is assigned
+    /// only after list_Buynode returns, so a throw leaves a null head and a zero size.
+    /// </summary>
+    internal static unsafe std.bb* list_TuioCursor___allocator_TuioObject___std_allocator_TuioObject___utils_DLL___constructor_0(std.bb* a, std.bn* _Al) {
+        *(int*)a = 0;
+        *(int*)((nint)a + 4) = 0;
+        *(int*)a = (int)list_Buynode((std.bp*)a, null, null);
+        return a;
+    }
+    internal static unsafe std.br* list_TuioCursor___std_allocator_TuioCursor___utils_DLL_iterator_ount___node(std.aq* a, std.br* b) {
+        *(int*)b = *(int*)a;
+        return b;
+    }
+    internal static unsafe std.bc* list_TuioCursor___std_allocator_TuioCursor___utils_DLL___constructor_1(std.bc* a, std.bt* _Al) {
+        *(int*)a = 0;
+        *(int*)((nint)a + 4) = 0;
+        *(int*)a = (int)list_Buynode((std.bu*)a, null, null);
+        return a;
+    }
+
+    internal static unsafe void list_Freenode(std.bc* a, std.bs* _Pnode) {
+        delete((void*)_Pnode);
+    }
+
+    internal static unsafe std.bh* list_TuioCursor___allocator_TuioListener___std_allocator_TuioListener___utils_DLL___constructor_0(std.bh* a, std.bf* A_0) {
+        *(int*)a = 0;
+        *(int*)((nint)a + 4) = 0;
+        *(int*)a = (int)list_Buynode(a, null, null);
+        return a;
+    }
+
+    internal static unsafe std.bl* list_TuioPoint___allocator_TuioPoint___std_allocator_TuioPoint___utils_DLL___constructor_0(std.bl* a, std.bk* A_0) {
+        *(int*)a = 0;
+        *(int*)((nint)a + 4) = 0;
+        *(int*)a = (int)list_Buynode(a, null, null);
+        return a;
+    }
+
+    internal static unsafe std.bp* list_TuioListener___allocator_TuioListener___std_allocator_TuioListener___utils_DLL___constructor_2(std.bp* a, std.bn* A_0) {
+        *(int*)a = 0;
+        *(int*)((nint)a + 4) = 0;
+        *(int*)a = (int)list_Buynode(a, null, null);
+        return a;
+    }
+
+    internal static unsafe std.bu* list_TuioListener___allocator_TuioListener___std_allocator_TuioListener___utils_DLL___constructor_2(std.bu* a, std.bt* A_0) {
+        *(int*)a = 0;
+        *(int*)((nint)a + 4) = 0;
+        *(int*)a = (int)list_Buynode(a, null, null);
+        return a;
+    }
+
+    internal static unsafe std.ai* list_TuioCursor___std_allocator_TuioCursor___utils_DLL_iterator_ount___constructor(std.ai* a, std.bj* _Pnode, std.bm* _Plist) {
+        *(int*)a = (int)_Pnode;
+        return a;
+    }
+    internal static unsafe std.aj* list_TuioCursor___std_allocator_TuioCursor___utils_DLL_iterator_u___constructor_const_(std.aj* a, std.bo* _Pnode, std.bq* _Plist) {
+        *(int*)a = (int)_Pnode;
+        return a;
+    }
+    internal static unsafe std.ak* list_TuioObject___std_allocator_TuioObject___utils_DLL_iterator_ount___constructor(std.ak* a, std.bs* _Pnode, std.bv* _Plist) {
+        *(int*)a = (int)_Pnode;
+        return a;
+    }
+    internal static unsafe std.af* list_TuioCursor___std_allocator_TuioCursor___utils_DLL_iterator___constructor(std.af* a, std.bw* _Pnode, std.bx* _Plist) {
+        *(int*)a = (int)_Pnode;
+        return a;
+    }
+
+    /// <summary>
+    /// Skips an OSC string that ends with a zero byte and is padded with zeros to a multiple of 4
+    /// bytes. It returns the first byte after the padding, or null when no terminator is found
+    /// before end. Only the last byte of each 4-byte block is tested, because a string that ends
+    /// inside a block always leaves that block's final byte zero.
+    /// </summary>
+    internal static unsafe sbyte* osc_FindStr4End(sbyte* p, sbyte* end) {
+        // An empty range holds no string, so the caller gets null rather than a pointer at or past
+        // end.
+        if ((nuint)p >= (nuint)end) {
+            return null;
+        }
+        // A zero first byte is the empty string, which still fills one whole 4-byte block. For a
+        // block starting at address 100 the result is 104.
+        if (*p == 0) {
+            return p + 4;
+        }
+        // From here p visits offsets 3, 7, 11 and so on. For "abcd" followed by four zeros, offset
+        // 3 holds 'd' and offset 7 holds zero, so the result is p+8.
+        p += 3;
+        // The loop stops one byte short of end, and the block that reaches the last byte is tested
+        // after the loop.
+        end -= 1;
+        while ((nuint)p < (nuint)end) {
+            if (*p == 0) {
+                return p + 1;
+            }
+            p += 4;
+        }
+        // A nonzero byte here means the string runs past the end of the buffer.
+        if (*p != 0) {
+            return null;
+        }
+        return p + 1;
+    }
+
+    internal static unsafe int osc_ReceivedBundleElement_Size(osc.ReceivedBundleElement* a) {
+        return (int)osc_ToInt32((sbyte*)(*(int*)a));
+    }
+
+    /// <summary>
+    /// A packet holds its data pointer at offset 0 and its length at offset 4, and the whole packet
+    /// is parsed as one message.
+    /// </summary>
+    internal static unsafe osc.ReceivedMessage* osc_ReceivedMessage_constructor(osc.ReceivedMessage* a, osc.ReceivedPacket* packet) {
+        *(int*)a = *(int*)packet;
+        osc_ReceivedMessage_Init(a, (sbyte*)(*(int*)packet), (uint)(*(int*)((nint)packet + 4)));
+        return a;
+    }
+
+    /// <summary>
+    /// A bundle element begins with a 4-byte size, and the message starts right after it. For a
+    /// size of 24 the message covers the 24 bytes that follow the prefix.
+    /// </summary>
+    internal static unsafe osc.ReceivedMessage* osc_ReceivedMessage_constructor(osc.ReceivedMessage* a, osc.ReceivedBundleElement* bundleElement) {
+        *(int*)a = *(int*)bundleElement + 4;
+        int size = (int)osc_ToInt32((sbyte*)(*(int*)bundleElement));
+        osc_ReceivedMessage_Init(a, (sbyte*)(*(int*)bundleElement + 4), (uint)size);
+        return a;
+    }
+
+    /// <summary>
+    /// The field at offset 8 is cleared before Init parses the packet.
+    /// </summary>
+    internal static unsafe osc.ReceivedBundle* osc_ReceivedBundle_constructor(osc.ReceivedBundle* a, osc.ReceivedPacket* packet) {
+        *(int*)((nint)a + 8) = 0;
+        osc_ReceivedBundle_Init(a, (sbyte*)(*(int*)packet), (uint)(*(int*)((nint)packet + 4)));
+        return a;
+    }
+
+    internal static unsafe osc.ReceivedBundle* osc_ReceivedBundle_constructor(osc.ReceivedBundle* a, osc.ReceivedBundleElement* bundleElement) {
+        *(int*)((nint)a + 8) = 0;
+        int size = (int)osc_ToInt32((sbyte*)(*(int*)bundleElement));
+        osc_ReceivedBundle_Init(a, (sbyte*)(*(int*)bundleElement + 4), (uint)size);
+        return a;
+    }
+
+    internal static unsafe void UdpSocket_Bind(UdpSocket* a, IpEndpointName* localEndpoint) {
+        UdpSocket_Implementation_Bind((UdpSocket.Implementation*)(*(int*)((nint)a + 4)), localEndpoint);
+    }
+
+    /// <summary>
+    /// Orders scheduled calls by the double at the start of each entry. Strict less-than returns
+    /// false both ways for equal times, as a sort or heap comparer requires.
+    /// </summary>
+    internal static unsafe bool CompareScheduledTimerCalls(std.dm* lhs, std.dm* rhs) {
+        return *(double*)lhs < *(double*)rhs;
+    }
+
+    /// <summary>
+    /// Allocates the 36-byte implementation object and stores its pointer in the wrapper's first
+    /// field. If the implementation constructor throws, constructed stays false and the finally
+    /// block frees the raw memory. On success the wrapper owns the object and its destructor frees
+    /// it.
+    /// </summary>
+    internal static unsafe SocketReceiveMultiplexer* SocketReceiveMultiplexer_constructor(SocketReceiveMultiplexer* a) {
+        SocketReceiveMultiplexer.Implementation* memory = (SocketReceiveMultiplexer.Implementation*)@new(36u);
+        bool constructed = false;
+        SocketReceiveMultiplexer.Implementation* impl;
+        try {
+            if (memory != null) {
+                impl = SocketReceiveMultiplexer_Implementation_constructor(memory);
+            } else {
+                impl = null;
+            }
+            constructed = true;
+        } finally {
+            if (!constructed) {
+                delete((void*)memory);
+            }
+        }
+        *(int*)a = (int)impl;
+        return a;
+    }
+
+    /// <summary>
+    /// The implementation destructor runs before its memory is released, so it still sees a live
+    /// object.
+    /// </summary>
+    internal static unsafe void SocketReceiveMultiplexer_destructor(SocketReceiveMultiplexer* a) {
+        SocketReceiveMultiplexer.Implementation* impl = (SocketReceiveMultiplexer.Implementation*)(*(int*)a);
+        if (impl != null) {
+            SocketReceiveMultiplexer_Implementation_destructor(impl);
+            delete((void*)impl);
+        }
+    }
+
+    internal static unsafe void SocketReceiveMultiplexer_AttachSocketListener(SocketReceiveMultiplexer* a, UdpSocket* socket, PacketListener* listener) {
+        SocketReceiveMultiplexer_Implementation_AttachSocketListener((SocketReceiveMultiplexer.Implementation*)(*(int*)a), socket, listener);
+    }
+
+    internal static unsafe void SocketReceiveMultiplexer_Run(SocketReceiveMultiplexer* a) {
+        SocketReceiveMultiplexer_Implementation_Run((SocketReceiveMultiplexer.Implementation*)(*(int*)a));
+    }
+
+    /// <summary>
+    /// Appends one 8-byte element. The vector keeps its begin, last and end pointers at offsets 0,
+    /// 4 and 8, and it is full when last equals end.
+    /// </summary>
+    internal static unsafe void vector_push_back(std.dn* a, std.dp* _Val) {
+        uint last = (uint)(*(int*)((nint)a + 4));
+        std.dp* source;
+        // _Val may point into this vector's own storage. Reserving can move that storage, so the
+        // element is remembered by index and found again after the reserve. Reading through the
+        // old _Val would touch memory that was released.
+        if ((nuint)_Val < last && (uint)(*(int*)a) <= (nuint)_Val) {
+            // The index is the byte distance divided by the element size of 8. An element 16 bytes
+            // past begin has index 2 and is read from the new begin plus 16 after the reserve.
+            nint index = ((nint)_Val - *(int*)a) >> 3;
+            if ((int)last == *(int*)((nint)a + 8)) {
+                vector_Reserve(a, 1u);
+            }
+            source = (std.dp*)(index * 8 + *(int*)a);
+        } else {
+            // A value outside the vector is not moved by a reserve, so it is copied from where it
+            // is.
+            if ((int)last == *(int*)((nint)a + 8)) {
+                vector_Reserve(a, 1u);
+            }
+            source = _Val;
+        }
+        // The new element goes into the slot at last, copied as two 4-byte words.
+        std.dp* target = (std.dp*)(*(int*)((nint)a + 4));
+        if (target != null) {
+            *(int*)target = *(int*)source;
+            *(int*)((nint)target + 4) = *(int*)((nint)source + 4);
+        }
+        *(int*)((nint)a + 4) = *(int*)((nint)a + 4) + 8;
+    }
+
+    internal static unsafe void vector_destructor(std.dn* a) {
+        vector_Tidy(a);
+    }
+
+    internal static unsafe void vector_destructor(std.dq* a) {
+        vector_Tidy(a);
+    }
+
+    internal static unsafe void vector_destructor(std.ds* a) {
+        vector_Tidy(a);
+    }
+
+    internal static unsafe void vector_destructor(std.dt* a) {
+        vector_Tidy(a);
+    }
+
+    internal static unsafe std.dl* vector_iterator_make(std.dt* a, std.dl* b) {
+        *(int*)b = *(int*)a;
+        return b;
+    }
+
+    /// <summary>
+    /// Frees the storage and sets begin, last and end back to null. A second call, or a call on a
+    /// vector that never allocated, therefore changes nothing.
+    /// </summary>
+    internal static unsafe void vector_Tidy(std.dn* a) {
+        if (*(int*)a != 0) {
+            // Iterators are orphaned before the storage they point into is deleted.
+            container_Orphan_all((std._Container_base0*)a);
+            delete((void*)(*(int*)a));
+            *(int*)a = 0;
+            *(int*)((nint)a + 4) = 0;
+            *(int*)((nint)a + 8) = 0;
+        }
+    }
+
+    internal static unsafe void vector_Tidy(std.dq* a) {
+        if (*(int*)a != 0) {
+            container_Orphan_all((std._Container_base0*)a);
+            delete((void*)(*(int*)a));
+            *(int*)a = 0;
+            *(int*)((nint)a + 4) = 0;
+            *(int*)((nint)a + 8) = 0;
+        }
+    }
+
+    internal static unsafe void vector_Tidy(std.ds* a) {
+        if (*(int*)a != 0) {
+            container_Orphan_all((std._Container_base0*)a);
+            delete((void*)(*(int*)a));
+            *(int*)a = 0;
+            *(int*)((nint)a + 4) = 0;
+            *(int*)((nint)a + 8) = 0;
+        }
+    }
+
+    internal static unsafe void vector_Tidy(std.dt* a) {
+        if (*(int*)a != 0) {
+            container_Orphan_all((std._Container_base0*)a);
+            delete((void*)(*(int*)a));
+            *(int*)a = 0;
+            *(int*)((nint)a + 4) = 0;
+            *(int*)((nint)a + 8) = 0;
+        }
+    }
+
+    /// <summary>
+    /// The container argument is not used. The iterator carries only the element pointer and is not
+    /// checked against its vector.
+    /// </summary>
+    internal static unsafe std.dj* vector_iterator_constructor(std.dj* a, std.dp* _Parg, std._Container_base0* _Pvector) {
+        *(int*)a = (int)_Parg;
+        return a;
+    }
+
+    internal static unsafe std.dk* vector_iterator_constructor(std.dk* a, AttachedTimerListener* _Parg, std._Container_base0* _Pvector) {
+        *(int*)a = (int)_Parg;
+        return a;
+    }
+
+    internal static unsafe std.du* vector_iterator_constructor(std.du* a, std.dm* _Parg, std._Container_base0* _Pvector) {
+        *(int*)a = (int)_Parg;
+        return a;
+    }
+
+    internal static unsafe void std_swap(double* _Left, double* _Right) {
+        double temp = *_Left;
+        *_Left = *_Right;
+        *_Right = temp;
+    }
+
+    /// <summary>
+    /// Decrements the shared count of live initializers. Only the instance that brings the count to
+    /// zero calls WSACleanup, and only if Winsock was started. The decrement is atomic, so two
+    /// instances ending at the same time cannot both see zero.
+    /// </summary>
+    internal static unsafe void NetworkInitializer_destructor(NetworkInitializer* a) {
+        if (System.Threading.Interlocked.Decrement(ref networkInitializerCount) == 0 && winsockInitialized) {
+            WSACleanup();
+            winsockInitialized = false;
+        }
+    }
+}
