@@ -16,249 +16,249 @@ internal partial class Module1 {
     [SecurityCritical]
     public static extern unsafe void* EncodePointer(void* Ptr);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     internal static extern unsafe bool ios_base_good(std.ios_base* p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int ios_base_rdstate(std.ios_base* p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe long ios_base_width(std.ios_base* p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe long ios_base_width(std.ios_base* p0, long p1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void ios_base_Addstd(std.at* p0, int p1, [MarshalAs(UnmanagedType.U1)] bool p2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe std.ar* ios_base__Addstd(std.at* p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe std.au* ios_base_getloc(std.au* p0, int p1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe sbyte ios_base_narrow(std.at* p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe std.au* ios_base__Getloc(std.at* p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void ios_base__Tidy(std.au* p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe std.au* ios_base__Init(std.au* p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int stringbuf_underflow(std.ar* p0, sbyte p1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe long stringbuf_xsgetn(std.ar* p0, sbyte* p1, long p2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe sbyte at_widen(std.at* p0, sbyte p1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe std.au* locale_ctype(std.au* p0, sbyte p1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* @new(uint p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern int __CxxQueryExceptionSize();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int __CxxDetectRethrow(void* p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int CloseHandle(void* p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int ReleaseMutex(void* p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* CreateMutexA(_SECURITY_ATTRIBUTES* p0, int p1, sbyte* p2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void __CxxUnregisterExceptionObject(void* p0, int p1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void delete(void* p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void delete_array(void* p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int __CxxRegisterExceptionObject(void* p0, void* p1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe uint WaitForSingleObject(void* p0, uint p1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     internal static extern bool uncaught_exception();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void throw_length_error(sbyte* p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe std.exception* std_exception_constructor(std.exception* p0, std.exception* p1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe std.exception* std_exception_constructor(std.exception* p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void std_exception_std_exception_destructor(std.exception* p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void invalid_parameter_noinfo();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void container_Orphan_all(std._Container_base0* p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("WS2_32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int ioctlsocket(uint p0, int p1, uint* p2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("WS2_32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int recvfrom(uint p0, sbyte* p1, int p2, int p3, sockaddr* p4, int* p5);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe uint WaitForMultipleObjects(uint p0, void** p1, int p2, uint p3);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("WS2_32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern uint ntohl(uint p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("WS2_32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern uint htonl(uint p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("WS2_32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern ushort htons(ushort p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("WS2_32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int WSAEventSelect(uint p0, void* p1, int p2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("WS2_32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern ushort ntohs(ushort p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("WS2_32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int setsockopt(uint p0, int p1, int p2, sbyte* p3, int p4);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("WS2_32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int bind(uint p0, sockaddr* p1, int p2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* CreateEventA(_SECURITY_ATTRIBUTES* p0, int p1, int p2, sbyte* p3);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("WS2_32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern uint socket(int p0, int p1, int p2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("WINMM.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern uint timeGetTime();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("WS2_32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern int closesocket(uint p0);
@@ -267,22 +267,22 @@ internal partial class Module1 {
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* allocate_memory(uint p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe std.exception* std_exception_constructor(std.exception* p0, sbyte** p1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern uint GetTickCount();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("WS2_32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int WSAStartup(ushort p0, WSAData* p1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("WS2_32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern int WSACleanup();
@@ -291,7 +291,7 @@ internal partial class Module1 {
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* _getFiberPtrId();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void _amsg_exit(int p0);
@@ -300,22 +300,22 @@ internal partial class Module1 {
     [SuppressUnmanagedCodeSecurity]
     internal static extern void __security_init_cookie();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void Sleep(uint p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void _cexit();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("MSVCRT.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void terminate();
@@ -595,6 +595,17 @@ internal partial class Module1 {
         delete((void*)_Pnode);
     }
 
+    /// <summary>
+    /// Allocates a list node: next at 0, prev at 4, value at 8. A null next or prev links the node
+    /// to itself, so a new list's sentinel has itself as next and prev.
+    /// </summary>
+    internal static unsafe void* list_Buynode(void* list, void* next, void* prev) {
+        void* node = @new(12u);
+        *(int*)node = next != null ? (int)next : (int)node;
+        *(int*)((nint)node + 4) = prev != null ? (int)prev : (int)node;
+        return node;
+    }
+
     internal static unsafe std.bh* list_TuioCursor___allocator_TuioListener___std_allocator_TuioListener___utils_DLL___constructor_0(std.bh* a, std.bf* A_0) {
         *(int*)a = 0;
         *(int*)((nint)a + 4) = 0;
@@ -676,6 +687,13 @@ internal partial class Module1 {
         return p + 1;
     }
 
+    /// <summary>
+    /// Reads the big-endian 32-bit integer at p, the byte order of every OSC size and int32.
+    /// </summary>
+    internal static unsafe int osc_ToInt32(sbyte* p) {
+        return (byte)p[0] << 24 | (byte)p[1] << 16 | (byte)p[2] << 8 | (byte)p[3];
+    }
+
     internal static unsafe int osc_ReceivedBundleElement_Size(osc.ReceivedBundleElement* a) {
         return (int)osc_ToInt32((sbyte*)(*(int*)a));
     }
@@ -702,6 +720,22 @@ internal partial class Module1 {
     }
 
     /// <summary>
+    /// Refuses an empty message, a size that is not a multiple of 4 and an address pattern that
+    /// has no terminator before the end, each with an SEHException naming the fault.
+    /// </summary>
+    internal static unsafe void osc_ReceivedMessage_Init(osc.ReceivedMessage* a, sbyte* message, uint size) {
+        if (size == 0) {
+            throw new SEHException("zero length messages not permitted");
+        }
+        if ((size & 3) != 0) {
+            throw new SEHException("message size must be multiple of four");
+        }
+        if (osc_FindStr4End(message, message + size) == null) {
+            throw new SEHException("unterminated address pattern");
+        }
+    }
+
+    /// <summary>
     /// The field at offset 8 is cleared before Init parses the packet.
     /// </summary>
     internal static unsafe osc.ReceivedBundle* osc_ReceivedBundle_constructor(osc.ReceivedBundle* a, osc.ReceivedPacket* packet) {
@@ -717,8 +751,56 @@ internal partial class Module1 {
         return a;
     }
 
+    /// <summary>
+    /// A bundle is "#bundle\0", an 8-byte time tag and then elements, each a 4-byte big-endian size
+    /// and that many bytes. The time-tag pointer goes to offset 0, the end pointer to 4, and the
+    /// elements are counted into offset 8. A short or misaligned bundle, a wrong header and an
+    /// element size that is negative, misaligned or reaches past the end throw an SEHException.
+    /// </summary>
+    internal static unsafe void osc_ReceivedBundle_Init(osc.ReceivedBundle* a, sbyte* bundle, uint size) {
+        if (size < 16) {
+            throw new SEHException("packet too short for bundle");
+        }
+        if ((size & 3) != 0) {
+            throw new SEHException("bundle size must be multiple of four");
+        }
+        for (int i = 0; i < 8; i++) {
+            if (bundle[i] != (sbyte)"#bundle\0"[i]) {
+                throw new SEHException("bad bundle address pattern");
+            }
+        }
+        sbyte* end = bundle + size;
+        *(int*)a = (int)(bundle + 8);
+        *(int*)((nint)a + 4) = (int)end;
+        sbyte* p = bundle + 16;
+        while ((nuint)p < (nuint)end) {
+            int elementSize = osc_ToInt32(p);
+            if (elementSize < 0 || (elementSize & 3) != 0 || elementSize > end - p - 4) {
+                throw new SEHException("bundle element size is invalid or runs past the end of the bundle");
+            }
+            p += 4 + elementSize;
+            *(int*)((nint)a + 8) = *(int*)((nint)a + 8) + 1;
+        }
+    }
+
     internal static unsafe void UdpSocket_Bind(UdpSocket* a, IpEndpointName* localEndpoint) {
         UdpSocket_Implementation_Bind((UdpSocket.Implementation*)(*(int*)((nint)a + 4)), localEndpoint);
+    }
+
+    /// <summary>
+    /// Binds the socket handle at offset 0 to the endpoint's address and port, in a 16-byte IPv4
+    /// sockaddr. A failure throws an SEHException naming the port.
+    /// </summary>
+    internal static unsafe void UdpSocket_Implementation_Bind(UdpSocket.Implementation* a, IpEndpointName* localEndpoint) {
+        sockaddr address;
+        *(long*)&address = 0;
+        *(long*)((nint)(&address) + 8) = 0;
+        *(short*)&address = 2;
+        *(ushort*)((nint)(&address) + 2) = htons((ushort)*(int*)((nint)localEndpoint + 4));
+        *(uint*)((nint)(&address) + 4) = htonl((uint)*(int*)localEndpoint);
+        if (bind(*(uint*)a, &address, 16) < 0) {
+            throw new SEHException("unable to bind udp socket to port " + *(int*)((nint)localEndpoint + 4));
+        }
     }
 
     /// <summary>
@@ -776,6 +858,69 @@ internal partial class Module1 {
     }
 
     /// <summary>
+    /// The implementation starts with an empty vector of (listener, socket) pairs.
+    /// </summary>
+    internal static unsafe SocketReceiveMultiplexer.Implementation* SocketReceiveMultiplexer_Implementation_constructor(SocketReceiveMultiplexer.Implementation* a) {
+        *(int*)a = 0;
+        *(int*)((nint)a + 4) = 0;
+        *(int*)((nint)a + 8) = 0;
+        return a;
+    }
+
+    internal static unsafe void SocketReceiveMultiplexer_Implementation_destructor(SocketReceiveMultiplexer.Implementation* a) {
+        vector_destructor((std.dn*)a);
+    }
+
+    internal static unsafe void SocketReceiveMultiplexer_Implementation_AttachSocketListener(SocketReceiveMultiplexer.Implementation* a, UdpSocket* socket, PacketListener* listener) {
+        std.dp pair;
+        *(int*)&pair = (int)listener;
+        *(int*)((nint)(&pair) + 4) = (int)socket;
+        vector_push_back((std.dn*)a, &pair);
+    }
+
+    /// <summary>
+    /// Ties an event to each attached socket and waits on all of them. For each datagram that
+    /// arrives, the pair's listener gets it through slot 0 of its vtable, ProcessPacket(data, size,
+    /// sender). Any wait result that is not a socket's, such as the failure with no sockets, ends
+    /// the loop.
+    /// </summary>
+    internal static unsafe void SocketReceiveMultiplexer_Implementation_Run(SocketReceiveMultiplexer.Implementation* a) {
+        int begin = *(int*)a;
+        uint count = (uint)((*(int*)((nint)a + 4) - begin) >> 3);
+        void** events = stackalloc void*[(int)count];
+        for (int i = 0; i < count; i++) {
+            events[i] = CreateEventA(null, 0, 0, null);
+            WSAEventSelect(*(uint*)(*(int*)(*(int*)(begin + i * 8 + 4) + 4)), events[i], 1);
+        }
+        sbyte* buffer = (sbyte*)@new(65536u);
+        try {
+            while (true) {
+                uint result = WaitForMultipleObjects(count, events, 0, uint.MaxValue);
+                if (result >= count) {
+                    break;
+                }
+                int pair = begin + (int)result * 8;
+                sockaddr from;
+                int fromLength = 16;
+                int size = recvfrom(*(uint*)(*(int*)(*(int*)(pair + 4) + 4)), buffer, 65536, 0, &from, &fromLength);
+                if (size > 0) {
+                    IpEndpointName remote;
+                    *(uint*)&remote = ntohl(*(uint*)((nint)(&from) + 4));
+                    *(int*)((nint)(&remote) + 4) = ntohs(*(ushort*)((nint)(&from) + 2));
+                    PacketListener* listener = (PacketListener*)(*(int*)pair);
+                    delegate*<PacketListener*, sbyte*, int, IpEndpointName*, void> processPacket = *(delegate*<PacketListener*, sbyte*, int, IpEndpointName*, void>*)(*(int*)listener);
+                    processPacket(listener, buffer, size, &remote);
+                }
+            }
+        } finally {
+            delete((void*)buffer);
+            for (int i = 0; i < count; i++) {
+                CloseHandle(events[i]);
+            }
+        }
+    }
+
+    /// <summary>
     /// Appends one 8-byte element. The vector keeps its begin, last and end pointers at offsets 0,
     /// 4 and 8, and it is full when last equals end.
     /// </summary>
@@ -808,6 +953,28 @@ internal partial class Module1 {
             *(int*)((nint)target + 4) = *(int*)((nint)source + 4);
         }
         *(int*)((nint)a + 4) = *(int*)((nint)a + 4) + 8;
+    }
+
+    /// <summary>
+    /// Makes room for count more 8-byte elements. New storage comes from new, growing by at least
+    /// half, the elements are copied over and the old storage is deleted.
+    /// </summary>
+    internal static unsafe void vector_Reserve(std.dn* a, uint count) {
+        int begin = *(int*)a;
+        uint size = (uint)(*(int*)((nint)a + 4) - begin);
+        uint capacity = (uint)(*(int*)((nint)a + 8) - begin);
+        if (size + count * 8 <= capacity) {
+            return;
+        }
+        uint newCapacity = System.Math.Max(capacity + capacity / 16 * 8, size + count * 8);
+        sbyte* storage = (sbyte*)@new(newCapacity);
+        System.Buffer.MemoryCopy((void*)begin, storage, newCapacity, size);
+        if (begin != 0) {
+            delete((void*)begin);
+        }
+        *(int*)a = (int)storage;
+        *(int*)((nint)a + 4) = (int)(storage + size);
+        *(int*)((nint)a + 8) = (int)(storage + newCapacity);
     }
 
     internal static unsafe void vector_destructor(std.dn* a) {
@@ -900,6 +1067,9 @@ internal partial class Module1 {
         *_Left = *_Right;
         *_Right = temp;
     }
+
+    internal static int networkInitializerCount;
+    internal static bool winsockInitialized;
 
     /// <summary>
     /// Decrements the shared count of live initializers. Only the instance that brings the count to
