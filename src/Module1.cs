@@ -432,6 +432,24 @@ internal partial class Module1 {
     }
 
     /// <summary>
+    /// Builds the 12-byte socket object that UdpReceiver_ClientThreadFunc runs: a UdpSocket at 0,
+    /// bound to (any address, port), and at 8 its SocketReceiveMultiplexer with the listener
+    /// attached. The object is stored at offset 4 of the receiver.
+    /// </summary>
+    internal static unsafe void* UdpReceiver_constructor(void* receiver, int port, PacketListener* listener) {
+        sbyte* socketObject = (sbyte*)@new(12u);
+        UdpSocket_constructor((UdpSocket*)socketObject);
+        SocketReceiveMultiplexer_constructor((SocketReceiveMultiplexer*)(socketObject + 8));
+        IpEndpointName endpoint;
+        *(int*)&endpoint = 0;
+        *(int*)((nint)(&endpoint) + 4) = port;
+        UdpSocket_Bind((UdpSocket*)socketObject, &endpoint);
+        SocketReceiveMultiplexer_AttachSocketListener((SocketReceiveMultiplexer*)(socketObject + 8), (UdpSocket*)socketObject, listener);
+        *(int*)((nint)receiver + 4) = (int)socketObject;
+        return receiver;
+    }
+
+    /// <summary>
     /// Locking happens only when the byte at offset 109 is nonzero; otherwise lock and unlock both
     /// do nothing. That byte must not change between a lock and its matching unlock, or a mutex
     /// would be released without being held, or held forever.
@@ -783,6 +801,30 @@ internal partial class Module1 {
         }
     }
 
+    /// <summary>
+    /// Allocates the implementation (socket handle at 0, its NetworkInitializer at 4), opens an
+    /// IPv4 UDP socket and stores the implementation at offset 4. An invalid socket throws an
+    /// SEHException.
+    /// </summary>
+    internal static unsafe UdpSocket* UdpSocket_constructor(UdpSocket* a) {
+        UdpSocket.Implementation* impl = (UdpSocket.Implementation*)@new(8u);
+        NetworkInitializer_constructor((NetworkInitializer*)((nint)impl + 4));
+        uint handle = socket(2, 2, 0);
+        if (handle == uint.MaxValue) {
+            throw new SEHException("unable to create udp socket");
+        }
+        *(uint*)impl = handle;
+        *(int*)((nint)a + 4) = (int)impl;
+        return a;
+    }
+
+    internal static unsafe void UdpSocket_destructor(UdpSocket* a) {
+        UdpSocket.Implementation* impl = (UdpSocket.Implementation*)(*(int*)((nint)a + 4));
+        closesocket(*(uint*)impl);
+        NetworkInitializer_destructor((NetworkInitializer*)((nint)impl + 4));
+        delete((void*)impl);
+    }
+
     internal static unsafe void UdpSocket_Bind(UdpSocket* a, IpEndpointName* localEndpoint) {
         UdpSocket_Implementation_Bind((UdpSocket.Implementation*)(*(int*)((nint)a + 4)), localEndpoint);
     }
@@ -1070,6 +1112,20 @@ internal partial class Module1 {
 
     internal static int networkInitializerCount;
     internal static bool winsockInitialized;
+
+    /// <summary>
+    /// Increments the shared count of live initializers atomically. The instance that brings it to
+    /// 1 starts Winsock, and winsockInitialized records that the start succeeded.
+    /// </summary>
+    internal static unsafe NetworkInitializer* NetworkInitializer_constructor(NetworkInitializer* a) {
+        if (System.Threading.Interlocked.Increment(ref networkInitializerCount) == 1) {
+            WSAData data;
+            if (WSAStartup(0x0202, &data) == 0) {
+                winsockInitialized = true;
+            }
+        }
+        return a;
+    }
 
     /// <summary>
     /// Decrements the shared count of live initializers. Only the instance that brings the count to

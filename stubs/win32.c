@@ -5,9 +5,12 @@
  * socket, bind, recvfrom and the byte-order functions come from libc, its dependency.
  */
 #define _GNU_SOURCE
+#include <errno.h>
+#include <poll.h>
 #include <pthread.h>
 #include <stdint.h>
 #include <sys/mman.h>
+#include <unistd.h>
 
 /* Module1 keeps pointers in 32-bit ints, so the memory of new lies below 2 GiB. */
 #define HEAP_BASE 0x10000000u
@@ -63,4 +66,106 @@ void std_exception_std_exception_destructor(char *exception)
         exception[8] = 0;
     }
     *(int32_t *)(exception + 4) = 0;
+}
+
+int WSAStartup(unsigned short version, void *data)
+{
+    return 0; /* Linux sockets need no start */
+}
+
+int WSACleanup(void)
+{
+    return 0;
+}
+
+int closesocket(int s)
+{
+    return close(s);
+}
+
+/* Handles are small integers, index + 1 into this table, since Module1 keeps them in ints. */
+#define MAX_HANDLES 1024
+#define WAIT_TIMEOUT 258u
+#define WAIT_FAILED 0xFFFFFFFFu
+#define INFINITE 0xFFFFFFFFu
+
+static struct handle {
+    int used;
+    int socket; /* an event's socket, tied by WSAEventSelect */
+} handles[MAX_HANDLES];
+static pthread_mutex_t handles_lock = PTHREAD_MUTEX_INITIALIZER;
+
+static intptr_t handle_new(void)
+{
+    intptr_t found = 0;
+    pthread_mutex_lock(&handles_lock);
+    for (int i = 0; i < MAX_HANDLES && found == 0; i++) {
+        if (!handles[i].used) {
+            handles[i].used = 1;
+            handles[i].socket = -1;
+            found = i + 1;
+        }
+    }
+    pthread_mutex_unlock(&handles_lock);
+    return found;
+}
+
+static struct handle *handle_get(void *h)
+{
+    intptr_t i = (intptr_t)h - 1;
+    return i >= 0 && i < MAX_HANDLES && handles[i].used ? &handles[i] : NULL;
+}
+
+void *CreateEventA(void *security, int manualReset, int initialState, const char *name)
+{
+    return (void *)handle_new();
+}
+
+/* Ties the event to the socket: WaitForMultipleObjects then waits for the socket to be readable. */
+int WSAEventSelect(int s, void *event, int networkEvents)
+{
+    struct handle *h = handle_get(event);
+    if (h == NULL)
+        return -1;
+    h->socket = s;
+    return 0;
+}
+
+/* Waits until one of the events' sockets is readable and answers WAIT_OBJECT_0 + its index. */
+unsigned WaitForMultipleObjects(unsigned count, void **objects, int waitAll, unsigned milliseconds)
+{
+    if (count == 0 || count > MAX_HANDLES)
+        return WAIT_FAILED;
+    struct pollfd fds[MAX_HANDLES];
+    for (unsigned i = 0; i < count; i++) {
+        struct handle *h = handle_get(objects[i]);
+        if (h == NULL)
+            return WAIT_FAILED;
+        fds[i].fd = h->socket;
+        fds[i].events = POLLIN;
+    }
+    int ready;
+    do
+        ready = poll(fds, count, milliseconds == INFINITE ? -1 : (int)milliseconds);
+    while (ready < 0 && errno == EINTR); /* Mono's signals interrupt the wait */
+    if (ready < 0)
+        return WAIT_FAILED;
+    for (unsigned i = 0; i < count; i++) {
+        if (fds[i].revents & POLLNVAL)
+            return WAIT_FAILED;
+        if (fds[i].revents)
+            return i;
+    }
+    return WAIT_TIMEOUT;
+}
+
+int CloseHandle(void *object)
+{
+    struct handle *h = handle_get(object);
+    if (h == NULL)
+        return 0;
+    pthread_mutex_lock(&handles_lock);
+    h->used = 0;
+    pthread_mutex_unlock(&handles_lock);
+    return 1;
 }
