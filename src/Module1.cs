@@ -450,6 +450,17 @@ internal partial class Module1 {
     }
 
     /// <summary>
+    /// Creates the cursor-list mutex (offset 100) and the message-queue mutex (104), and stores
+    /// locking in the byte at 109 that the lock functions test.
+    /// </summary>
+    internal static unsafe TUIO.TuioClient* TuioClient_constructor(TUIO.TuioClient* a, bool locking) {
+        *(int*)((nint)a + 100) = (int)CreateMutexA(null, 0, null);
+        *(int*)((nint)a + 104) = (int)CreateMutexA(null, 0, null);
+        *(byte*)((nint)a + 109) = (byte)(locking ? 1 : 0);
+        return a;
+    }
+
+    /// <summary>
     /// Locking happens only when the byte at offset 109 is nonzero; otherwise lock and unlock both
     /// do nothing. That byte must not change between a lock and its matching unlock, or a mutex
     /// would be released without being held, or held forever.

@@ -10,6 +10,7 @@
 #include <pthread.h>
 #include <stdint.h>
 #include <sys/mman.h>
+#include <time.h>
 #include <unistd.h>
 
 /* Module1 keeps pointers in 32-bit ints, so the memory of new lies below 2 GiB. */
@@ -92,6 +93,8 @@ int closesocket(int s)
 static struct handle {
     int used;
     int socket; /* an event's socket, tied by WSAEventSelect */
+    int is_mutex;
+    pthread_mutex_t mutex;
 } handles[MAX_HANDLES];
 static pthread_mutex_t handles_lock = PTHREAD_MUTEX_INITIALIZER;
 
@@ -103,6 +106,7 @@ static intptr_t handle_new(void)
         if (!handles[i].used) {
             handles[i].used = 1;
             handles[i].socket = -1;
+            handles[i].is_mutex = 0;
             found = i + 1;
         }
     }
@@ -165,7 +169,48 @@ int CloseHandle(void *object)
     if (h == NULL)
         return 0;
     pthread_mutex_lock(&handles_lock);
+    if (h->is_mutex)
+        pthread_mutex_destroy(&h->mutex);
     h->used = 0;
     pthread_mutex_unlock(&handles_lock);
     return 1;
+}
+
+/* A Windows mutex may be taken again by the thread that holds it: a recursive pthread mutex. */
+void *CreateMutexA(void *security, int initialOwner, const char *name)
+{
+    intptr_t id = handle_new();
+    if (id == 0)
+        return NULL;
+    struct handle *h = &handles[id - 1];
+    pthread_mutexattr_t attributes;
+    pthread_mutexattr_init(&attributes);
+    pthread_mutexattr_settype(&attributes, PTHREAD_MUTEX_RECURSIVE);
+    pthread_mutex_init(&h->mutex, &attributes);
+    pthread_mutexattr_destroy(&attributes);
+    h->is_mutex = 1;
+    if (initialOwner)
+        pthread_mutex_lock(&h->mutex);
+    return (void *)id;
+}
+
+/* Takes the mutex, waiting without end for INFINITE, else at most that many milliseconds. */
+unsigned WaitForSingleObject(void *object, unsigned milliseconds)
+{
+    struct handle *h = handle_get(object);
+    if (h == NULL || !h->is_mutex)
+        return WAIT_FAILED;
+    if (milliseconds == INFINITE)
+        return pthread_mutex_lock(&h->mutex) == 0 ? 0 : WAIT_FAILED;
+    struct timespec until;
+    clock_gettime(CLOCK_REALTIME, &until);
+    until.tv_sec += milliseconds / 1000 + (until.tv_nsec + milliseconds % 1000 * 1000000L) / 1000000000L;
+    until.tv_nsec = (until.tv_nsec + milliseconds % 1000 * 1000000L) % 1000000000L;
+    return pthread_mutex_timedlock(&h->mutex, &until) == 0 ? 0 : WAIT_TIMEOUT;
+}
+
+int ReleaseMutex(void *object)
+{
+    struct handle *h = handle_get(object);
+    return h != NULL && h->is_mutex && pthread_mutex_unlock(&h->mutex) == 0;
 }
