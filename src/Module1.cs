@@ -525,19 +525,7 @@ internal partial class Module1 {
     /// Inequality is the negation of node-pointer equality.
     /// </summary>
     internal static unsafe bool list_TuioCursor___std_allocator_TuioCursor___utils_DLL_iterator_u___ne__(std.ah* a, std.ah* _Right) {
-        bool ugen;
-        if (*(int*)a == *(int*)_Right) {
-            ugen = true;
-        } else {
-            ugen = false;
-        }
-        bool ugen_0;
-        if (ugen == false) {
-            ugen_0 = true;
-        } else {
-            ugen_0 = false;
-        }
-        return ugen_0;
+        return *(int*)a != *(int*)_Right;
     }
 
     internal static unsafe std.an* TuioServer___std_vector_TuioCursor___std_allocator_TuioCursor___constructor(std.an* a) {
@@ -558,19 +546,7 @@ internal partial class Module1 {
         return ugen;
     }
     internal static unsafe bool list_TuioObject___std_allocator_TuioObject___utils_DLL_iterator_u___ne__(std.ab* a, std.ab* _Right) {
-        bool ugen;
-        if (*(int*)a == *(int*)_Right) {
-            ugen = true;
-        } else {
-            ugen = false;
-        }
-        bool ugen_0;
-        if (ugen == false) {
-            ugen_0 = true;
-        } else {
-            ugen_0 = false;
-        }
-        return ugen_0;
+        return *(int*)a != *(int*)_Right;
     }
 
     internal static unsafe void list_TuioListener___std_allocator_TuioListener___utils_DLL_iterator_u___dtor(std.ay* a) {
