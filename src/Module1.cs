@@ -505,7 +505,7 @@ internal partial class Module1 {
         return b;
     }
 
-    internal static unsafe bool list_TuioListener___std_allocator_TuioListener___utils_DLL_iterator_u___eq__(std.aa* a, std.aa* _Right) {
+    internal static unsafe bool list_iterator_eq(std.aa* a, std.aa* _Right) {
         bool ugen;
         if (*(int*)a == *(int*)_Right) {
             ugen = true;
@@ -518,25 +518,25 @@ internal partial class Module1 {
     /// <summary>
     /// The element value sits 8 bytes into a list node.
     /// </summary>
-    internal static unsafe TUIO.TuioListener** list_TuioListener___std_allocator_TuioListener___utils_DLL_iterator_ount___Ptr(std.ad* a) {
+    internal static unsafe TUIO.TuioListener** list_iterator_Ptr(std.ad* a) {
         return (TUIO.TuioListener**)(*(int*)a + 8);
     }
     /// <summary>
     /// Inequality is the negation of node-pointer equality.
     /// </summary>
-    internal static unsafe bool list_TuioCursor___std_allocator_TuioCursor___utils_DLL_iterator_u___ne__(std.ah* a, std.ah* _Right) {
+    internal static unsafe bool list_iterator_ne(std.ah* a, std.ah* _Right) {
         return *(int*)a != *(int*)_Right;
     }
 
-    internal static unsafe std.an* TuioServer___std_vector_TuioCursor___std_allocator_TuioCursor___constructor(std.an* a) {
+    internal static unsafe std.an* list_iterator_constructor(std.an* a) {
         *(int*)a = 0;
         return a;
     }
 
-    internal static unsafe TUIO.TuioCursor** list_TuioCursor___std_allocator_TuioCursor___utils_DLL_iterator_ount___Ptr(std.an* a) {
+    internal static unsafe TUIO.TuioCursor** list_iterator_Ptr(std.an* a) {
         return (TUIO.TuioCursor**)(*(int*)a + 8);
     }
-    internal static unsafe bool list_TuioObject___std_allocator_TuioObject___utils_DLL_iterator_u___eq__(std.ab* a, std.ab* _Right) {
+    internal static unsafe bool list_iterator_eq(std.ab* a, std.ab* _Right) {
         bool ugen;
         if (*(int*)a == *(int*)_Right) {
             ugen = true;
@@ -545,23 +545,23 @@ internal partial class Module1 {
         }
         return ugen;
     }
-    internal static unsafe bool list_TuioObject___std_allocator_TuioObject___utils_DLL_iterator_u___ne__(std.ab* a, std.ab* _Right) {
+    internal static unsafe bool list_iterator_ne(std.ab* a, std.ab* _Right) {
         return *(int*)a != *(int*)_Right;
     }
 
-    internal static unsafe void list_TuioListener___std_allocator_TuioListener___utils_DLL_iterator_u___dtor(std.ay* a) {
+    internal static unsafe void list_destructor(std.ay* a) {
         delete((void*)(*(int*)a));
     }
-    internal static unsafe void list_TuioPoint___std_allocator_TuioPoint___utils_DLL_iterator_u___dtor(std.az* a) {
+    internal static unsafe void list_destructor(std.az* a) {
         delete((void*)(*(int*)a));
     }
-    internal static unsafe void list_TuioCursor___std_allocator_TuioCursor___utils_DLL_iterator_u___dtor(std.ba* a) {
+    internal static unsafe void list_destructor(std.ba* a) {
         delete((void*)(*(int*)a));
     }
-    internal static unsafe void list_TuioObject___std_allocator_TuioObject___utils_DLL_iterator_u___dtor(std.bb* a) {
+    internal static unsafe void list_destructor(std.bb* a) {
         delete((void*)(*(int*)a));
     }
-    internal static unsafe void list_TuioPoint___std_allocator_TuioPoint___utils_DLL_iterator_u___dtor(std.bc* a) {
+    internal static unsafe void list_destructor(std.bc* a) {
         delete((void*)(*(int*)a));
     }
 
@@ -579,17 +579,17 @@ internal partial class Module1 {
     /// The head and size are zeroed before the sentinel node is allocated. The head is assigned
     /// only after list_Buynode returns, so a throw leaves a null head and a zero size.
     /// </summary>
-    internal static unsafe std.bb* list_TuioCursor___allocator_TuioObject___std_allocator_TuioObject___utils_DLL___constructor_0(std.bb* a, std.bn* _Al) {
+    internal static unsafe std.bb* list_constructor(std.bb* a, std.bn* _Al) {
         *(int*)a = 0;
         *(int*)((nint)a + 4) = 0;
         *(int*)a = (int)list_Buynode((std.bp*)a, null, null);
         return a;
     }
-    internal static unsafe std.br* list_TuioCursor___std_allocator_TuioCursor___utils_DLL_iterator_ount___node(std.aq* a, std.br* b) {
+    internal static unsafe std.br* list_iterator_node(std.aq* a, std.br* b) {
         *(int*)b = *(int*)a;
         return b;
     }
-    internal static unsafe std.bc* list_TuioCursor___std_allocator_TuioCursor___utils_DLL___constructor_1(std.bc* a, std.bt* _Al) {
+    internal static unsafe std.bc* list_constructor(std.bc* a, std.bt* _Al) {
         *(int*)a = 0;
         *(int*)((nint)a + 4) = 0;
         *(int*)a = (int)list_Buynode((std.bu*)a, null, null);
@@ -611,47 +611,47 @@ internal partial class Module1 {
         return node;
     }
 
-    internal static unsafe std.bh* list_TuioCursor___allocator_TuioListener___std_allocator_TuioListener___utils_DLL___constructor_0(std.bh* a, std.bf* A_0) {
+    internal static unsafe std.bh* list_constructor(std.bh* a, std.bf* _Al) {
         *(int*)a = 0;
         *(int*)((nint)a + 4) = 0;
         *(int*)a = (int)list_Buynode(a, null, null);
         return a;
     }
 
-    internal static unsafe std.bl* list_TuioPoint___allocator_TuioPoint___std_allocator_TuioPoint___utils_DLL___constructor_0(std.bl* a, std.bk* A_0) {
+    internal static unsafe std.bl* list_constructor(std.bl* a, std.bk* _Al) {
         *(int*)a = 0;
         *(int*)((nint)a + 4) = 0;
         *(int*)a = (int)list_Buynode(a, null, null);
         return a;
     }
 
-    internal static unsafe std.bp* list_TuioListener___allocator_TuioListener___std_allocator_TuioListener___utils_DLL___constructor_2(std.bp* a, std.bn* A_0) {
+    internal static unsafe std.bp* list_constructor(std.bp* a, std.bn* _Al) {
         *(int*)a = 0;
         *(int*)((nint)a + 4) = 0;
         *(int*)a = (int)list_Buynode(a, null, null);
         return a;
     }
 
-    internal static unsafe std.bu* list_TuioListener___allocator_TuioListener___std_allocator_TuioListener___utils_DLL___constructor_2(std.bu* a, std.bt* A_0) {
+    internal static unsafe std.bu* list_constructor(std.bu* a, std.bt* _Al) {
         *(int*)a = 0;
         *(int*)((nint)a + 4) = 0;
         *(int*)a = (int)list_Buynode(a, null, null);
         return a;
     }
 
-    internal static unsafe std.ai* list_TuioCursor___std_allocator_TuioCursor___utils_DLL_iterator_ount___constructor(std.ai* a, std.bj* _Pnode, std.bm* _Plist) {
+    internal static unsafe std.ai* list_iterator_constructor(std.ai* a, std.bj* _Pnode, std.bm* _Plist) {
         *(int*)a = (int)_Pnode;
         return a;
     }
-    internal static unsafe std.aj* list_TuioCursor___std_allocator_TuioCursor___utils_DLL_iterator_u___constructor_const_(std.aj* a, std.bo* _Pnode, std.bq* _Plist) {
+    internal static unsafe std.aj* list_iterator_constructor(std.aj* a, std.bo* _Pnode, std.bq* _Plist) {
         *(int*)a = (int)_Pnode;
         return a;
     }
-    internal static unsafe std.ak* list_TuioObject___std_allocator_TuioObject___utils_DLL_iterator_ount___constructor(std.ak* a, std.bs* _Pnode, std.bv* _Plist) {
+    internal static unsafe std.ak* list_iterator_constructor(std.ak* a, std.bs* _Pnode, std.bv* _Plist) {
         *(int*)a = (int)_Pnode;
         return a;
     }
-    internal static unsafe std.af* list_TuioCursor___std_allocator_TuioCursor___utils_DLL_iterator___constructor(std.af* a, std.bw* _Pnode, std.bx* _Plist) {
+    internal static unsafe std.af* list_iterator_constructor(std.af* a, std.bw* _Pnode, std.bx* _Plist) {
         *(int*)a = (int)_Pnode;
         return a;
     }

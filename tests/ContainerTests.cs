@@ -4,17 +4,17 @@ public unsafe class ContainerTests {
     [Fact]
     public void NewListHasASelfLinkedSentinelAndBeginEqualsEnd() {
         std.bb list;
-        Module1.list_TuioCursor___allocator_TuioObject___std_allocator_TuioObject___utils_DLL___constructor_0(&list, null);
+        Module1.list_constructor(&list, null);
         int head = *(int*)&list;
         Assert.Equal(head, *(int*)head);
         Assert.Equal(head, *(int*)(head + 4));
         Assert.Equal(0, *(int*)((nint)(&list) + 4));
         std.ab begin, end;
-        Module1.list_TuioObject___std_allocator_TuioObject___utils_DLL_iterator_ount___constructor((std.ak*)&begin, (std.bs*)*(int*)head, null);
-        Module1.list_TuioObject___std_allocator_TuioObject___utils_DLL_iterator_ount___constructor((std.ak*)&end, (std.bs*)head, null);
-        Assert.True(Module1.list_TuioObject___std_allocator_TuioObject___utils_DLL_iterator_u___eq__(&begin, &end));
-        Assert.False(Module1.list_TuioObject___std_allocator_TuioObject___utils_DLL_iterator_u___ne__(&begin, &end));
-        Module1.list_TuioObject___std_allocator_TuioObject___utils_DLL_iterator_u___dtor(&list);
+        Module1.list_iterator_constructor((std.ak*)&begin, (std.bs*)*(int*)head, null);
+        Module1.list_iterator_constructor((std.ak*)&end, (std.bs*)head, null);
+        Assert.True(Module1.list_iterator_eq(&begin, &end));
+        Assert.False(Module1.list_iterator_ne(&begin, &end));
+        Module1.list_destructor(&list);
     }
 
     static void Push(std.dn* vector, int first, int second) {
