@@ -328,8 +328,8 @@ internal partial class Module1 {
     }
 
     internal static unsafe sbyte* osc_Exception_what(osc.Exception* a) {
-        sbyte* raw_7 = (sbyte*)(*(int*)((nint)a + 12));
-        return raw_7;
+        sbyte* message = (sbyte*)(*(int*)((nint)a + 12));
+        return message;
     }
 
     internal static unsafe sbyte* osc_ReceivedMessage_AddressPattern(osc.ReceivedMessage* a) {
@@ -343,12 +343,12 @@ internal partial class Module1 {
     }
 
     internal static unsafe float TuioPoint_getX(TUIO.TuioPoint* a) {
-        float raw_9 = *(float*)a;
-        return raw_9;
+        float x = *(float*)a;
+        return x;
     }
     internal static unsafe float TuioPoint_getY(TUIO.TuioPoint* a) {
-        float raw_10 = *(float*)((nint)a + 4);
-        return raw_10;
+        float y = *(float*)((nint)a + 4);
+        return y;
     }
     /// <summary>
     /// Straight-line distance from this point to (xp, yp). For a point at (0.3, 0.4) with xp = yp =
@@ -362,31 +362,31 @@ internal partial class Module1 {
     }
 
     internal static unsafe int TuioContainer_getSessionID(TUIO.TuioContainer* a) {
-        int raw_14 = *(int*)((nint)a + 28);
-        return raw_14;
+        int sessionID = *(int*)((nint)a + 28);
+        return sessionID;
     }
 
     internal static unsafe float TuioContainer_getXSpeed(TUIO.TuioContainer* a) {
-        float raw_18 = *(float*)((nint)a + 32);
-        return raw_18;
+        float xSpeed = *(float*)((nint)a + 32);
+        return xSpeed;
     }
     internal static unsafe float TuioContainer_getYSpeed(TUIO.TuioContainer* a) {
-        float raw_19 = *(float*)((nint)a + 36);
-        return raw_19;
+        float ySpeed = *(float*)((nint)a + 36);
+        return ySpeed;
     }
 
     internal static unsafe float TuioContainer_getMotionSpeed(TUIO.TuioContainer* a) {
-        float raw_30 = *(float*)((nint)a + 40);
-        return raw_30;
+        float motionSpeed = *(float*)((nint)a + 40);
+        return motionSpeed;
     }
     internal static unsafe float TuioContainer_getMotionAccel(TUIO.TuioContainer* a) {
-        float raw_31 = *(float*)((nint)a + 44);
-        return raw_31;
+        float motionAccel = *(float*)((nint)a + 44);
+        return motionAccel;
     }
 
     internal static unsafe int TuioContainer_getTuioState(TUIO.TuioContainer* a) {
-        int raw_41 = *(int*)((nint)a + 56);
-        return raw_41;
+        int state = *(int*)((nint)a + 56);
+        return state;
     }
 
     /// <summary>
@@ -417,8 +417,8 @@ internal partial class Module1 {
     }
 
     internal static unsafe int TuioCursor_getCursorID(TUIO.TuioCursor* a) {
-        int raw_42 = *(int*)((nint)a + 60);
-        return raw_42;
+        int cursorID = *(int*)((nint)a + 60);
+        return cursorID;
     }
 
     /// <summary>
@@ -506,13 +506,13 @@ internal partial class Module1 {
     }
 
     internal static unsafe bool list_iterator_eq(std.aa* a, std.aa* _Right) {
-        bool ugen;
+        bool equal;
         if (*(int*)a == *(int*)_Right) {
-            ugen = true;
+            equal = true;
         } else {
-            ugen = false;
+            equal = false;
         }
-        return ugen;
+        return equal;
     }
 
     /// <summary>
@@ -537,13 +537,13 @@ internal partial class Module1 {
         return (TUIO.TuioCursor**)(*(int*)a + 8);
     }
     internal static unsafe bool list_iterator_eq(std.ab* a, std.ab* _Right) {
-        bool ugen;
+        bool equal;
         if (*(int*)a == *(int*)_Right) {
-            ugen = true;
+            equal = true;
         } else {
-            ugen = false;
+            equal = false;
         }
-        return ugen;
+        return equal;
     }
     internal static unsafe bool list_iterator_ne(std.ab* a, std.ab* _Right) {
         return *(int*)a != *(int*)_Right;
